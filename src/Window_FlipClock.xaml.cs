@@ -784,8 +784,8 @@ namespace BelbeLio
             if (timeMode == 1)
             {
                 now = DateTime.Now;
-                // Hours 13–23 show PM. Every other hour, 12 included, shows AM.
-                if (now.Hour > 12 && System.DateTime.Now.Hour <= 23)
+                // Hours 12–23 show PM. Every other hour shows AM.
+                if (now.Hour >= 12 && System.DateTime.Now.Hour <= 23)
                 {
                     AmPm.Source = PM;
                 }
