@@ -827,9 +827,9 @@ namespace BelbeLio
         /// <param name="h">传入实时的小时数</param>
         private void FlipHours(int h)
         {
-            // lastHour holds whatever value was passed in, so later comparisons are against that
-            // value.
-            lastHour = h;
+            // lastHour holds the real 0–23 hour even when h is in 12-hour form, since it is
+            // compared against DateTime.Now.Hour.
+            lastHour = DateTime.Now.Hour;
             int firstDigit = GetFirstHourDigit(h);
             int lastDigit = GetLastHourDigit(h);
             // Only the hour flip cards are forced fully opaque here. The minute cards keep the
