@@ -1378,9 +1378,8 @@ namespace BelbeLio
             // OpenSubKey returns null if the Run key cannot be opened. Any later call on rkey
             // would then throw.
             RegistryKey rkey = rlocal.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-            // The relative name resolves against the current working directory when FullName is
-            // read, not against the program's own folder.
-            FileInfo fileInfo = new FileInfo(@"BelbeLio.exe");
+            // The program's own folder, not the current working directory.
+            FileInfo fileInfo = new FileInfo(path + @"\BelbeLio.exe");
             switch (type)
             {
                 //delete
