@@ -895,8 +895,9 @@ namespace BelbeLio
                 {
                     return hour / 10;
                 }
-                else if (hour >= 22 && hour <= 23)
+                else if ((hour >= 22 && hour <= 23) || hour == 0)
                 {
+                    // Hour 0 reads "12", as 00:xx is 12 AM.
                     return 1;
                 }
                 else
@@ -947,6 +948,10 @@ namespace BelbeLio
                 {
                     // For example, 23 - 12 = 11, and 11 % 10 gives 1, so the display reads "11".
                     return GetRemainder(hour - 12, 10);
+                }
+                else if (hour == 0)
+                {
+                    return 2;
                 }
                 else if (hour >= 0 && hour <= 9)
                 {
