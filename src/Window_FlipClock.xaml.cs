@@ -1409,6 +1409,7 @@ namespace BelbeLio
                     }
                     break;
             }
+            rkey.Close();
         }
         #endregion
 
