@@ -1296,41 +1296,39 @@ namespace BelbeLio
         /// </summary>
         private void setWindowPostion()
         {
-            // The names follow the way they are used below. leftOffset adds to the top margin,
-            // topOffset to the bottom margin, and rightOffset to both sides.
-            int leftOffset = 0, topOffset = 0, rightOffset = 0;
+            int topOffset = 0, bottomOffset = 0, sideOffset = 0;
             switch (this.sizeCode)
             {
                 case 0:
-                    leftOffset = 44;
-                    topOffset = 30;
-                    rightOffset = 60;
+                    topOffset = 44;
+                    bottomOffset = 30;
+                    sideOffset = 60;
                     break;
                 case 1:
-                    leftOffset = 22;
-                    topOffset = 15;
-                    rightOffset = 30;
+                    topOffset = 22;
+                    bottomOffset = 15;
+                    sideOffset = 30;
                     break;
                 default:
-                    leftOffset = 0;
                     topOffset = 0;
-                    rightOffset = 0;
+                    bottomOffset = 0;
+                    sideOffset = 0;
                     break;
             }
             switch (this.positionCode)
             {
                 case 0:
-                    this.Left = -130 + (-1 * rightOffset);
-                    this.Top = -80 + (-1 * leftOffset);
+                    this.Left = -130 + (-1 * sideOffset);
+                    this.Top = -80 + (-1 * topOffset);
                     break;
                 case 1:
-                    this.Left = -130 + (-1 * rightOffset);
-                    this.Top = SystemParameters.WorkArea.Bottom - this.Height + 110 + topOffset;
+                    this.Left = -130 + (-1 * sideOffset);
+                    this.Top = SystemParameters.WorkArea.Bottom - this.Height + 110 + bottomOffset;
                     break;
                 case 2:
                     // The horizontal centre uses the work-area width alone, not its left edge.
                     this.Left = SystemParameters.WorkArea.Width / 2 - this.Width / 2;
-                    this.Top = -80 + (-1 * leftOffset);
+                    this.Top = -80 + (-1 * topOffset);
                     break;
                 case 3:
                     this.Left = SystemParameters.WorkArea.Width / 2 - this.Width / 2;
@@ -1338,15 +1336,15 @@ namespace BelbeLio
                     break;
                 case 4:
                     this.Left = SystemParameters.WorkArea.Width / 2 - this.Width / 2;
-                    this.Top = SystemParameters.WorkArea.Bottom - this.Height + 110 + topOffset;
+                    this.Top = SystemParameters.WorkArea.Bottom - this.Height + 110 + bottomOffset;
                     break;
                 case 5:
-                    this.Left = SystemParameters.WorkArea.Right - this.Width + 130 + rightOffset;
-                    this.Top = -80 + (-1 * leftOffset);
+                    this.Left = SystemParameters.WorkArea.Right - this.Width + 130 + sideOffset;
+                    this.Top = -80 + (-1 * topOffset);
                     break;
                 case 6:
-                    this.Left = SystemParameters.WorkArea.Right - this.Width + 130 + rightOffset;
-                    this.Top = SystemParameters.WorkArea.Bottom - this.Height + 110 + topOffset;
+                    this.Left = SystemParameters.WorkArea.Right - this.Width + 130 + sideOffset;
+                    this.Top = SystemParameters.WorkArea.Bottom - this.Height + 110 + bottomOffset;
                     break;
                 default:
                     // Custom placement goes back to the stored coordinates, which come from the
