@@ -24,7 +24,7 @@ namespace BelbeLio
 
         private DispatcherTimer timer = null;
         private DispatcherTimer Flip1Timer = null;
-        private DispatcherTimer Flip2Timer = new DispatcherTimer();
+        private DispatcherTimer Flip2Timer = null;
 
         private int sizeCode = 1;
         private int positionCode = 5;
@@ -870,11 +870,10 @@ namespace BelbeLio
         /// <summary>
         /// 获得小时数十位上的数
         /// </summary>
-        /// <param name="h">传入实时的小时数</param>
+        /// <param name="hour">传入实时的小时数</param>
         /// <returns>如果小时数>9&&小时数<24,则返回小时数十位上的数，若否则返回0</returns>
-        private int GetFirstHourDigit(int h)
+        private int GetFirstHourDigit(int hour)
         {
-            int hour = h;
             #region 24进制
             if (timeMode == 0)
             {
@@ -911,11 +910,10 @@ namespace BelbeLio
         /// <summary>
         /// 获得小时数个位上的数
         /// </summary>
-        /// <param name="h">传入实时的小时数</param>
+        /// <param name="hour">传入实时的小时数</param>
         /// <returns>小时数大于9小时小于24则返回小时数个位上的数，0－9则返回小时数本身，其他定返回0</returns>
-        private int GetLastHourDigit(int h)
+        private int GetLastHourDigit(int hour)
         {
-            int hour = h;
             #region 24进制
             if (timeMode == 0)
             {
@@ -968,11 +966,10 @@ namespace BelbeLio
         /// <summary>
         /// 获得分钟数十位上的数
         /// </summary>
-        /// <param name="m">传入实时的分钟数</param>
+        /// <param name="minute">传入实时的分钟数</param>
         /// <returns>如果分钟数大于9,则返回十位上的数,否则返回0</returns>
-        private int GetFirstMinuteDigit(int m)
+        private int GetFirstMinuteDigit(int minute)
         {
-            int minute = m;
             if (minute > 9)
             {
                 return minute / 10;
@@ -983,11 +980,10 @@ namespace BelbeLio
         /// <summary>
         /// 获得分钟数个位上的数
         /// </summary>
-        /// <param name="m">传入实时的分钟数</param>
+        /// <param name="minute">传入实时的分钟数</param>
         /// <returns>分钟数大于9,则返回个位上的数,否则分钟数本身</returns>
-        private int GetLastMinuteDigit(int m)
+        private int GetLastMinuteDigit(int minute)
         {
-            int minute = m;
             if (minute > 9)
             {
                 return GetRemainder(minute, 10);
