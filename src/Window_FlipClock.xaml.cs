@@ -785,7 +785,7 @@ namespace BelbeLio
             {
                 now = DateTime.Now;
                 // Hours 12–23 show PM. Every other hour shows AM.
-                if (now.Hour >= 12 && System.DateTime.Now.Hour <= 23)
+                if (now.Hour >= 12 && now.Hour <= 23)
                 {
                     AmPm.Source = PM;
                 }
@@ -817,7 +817,7 @@ namespace BelbeLio
 
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
-                SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
+                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
             }
         }
 
@@ -1373,7 +1373,7 @@ namespace BelbeLio
 
         private void RegistryActions(int type)
         {
-            RegistryKey rlocal = Microsoft.Win32.Registry.CurrentUser;
+            RegistryKey rlocal = Registry.CurrentUser;
             // OpenSubKey returns null if the Run key cannot be opened. Any later call on rkey
             // would then throw.
             RegistryKey rkey = rlocal.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
