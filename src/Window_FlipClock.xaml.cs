@@ -79,7 +79,7 @@ namespace BelbeLio
             ReadSettings();
             iniImageSources();
             DateTime now = DateTime.Now;
-            Data.Text = now.ToString("yyyy/MM/dd   周ddd");
+            Date.Text = now.ToString("yyyy/MM/dd   周ddd");
 
             #region 翻页1定时器
             Flip1Timer = new DispatcherTimer();
@@ -299,7 +299,7 @@ namespace BelbeLio
             }
             // This forces a full GC and a working-set trim once a second.
             FlushMemory();
-            Data.Text = DateTime.Now.ToString("yyyy/MM/dd   周ddd");
+            Date.Text = DateTime.Now.ToString("yyyy/MM/dd   周ddd");
         }
         #endregion
 
