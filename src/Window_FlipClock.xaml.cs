@@ -758,7 +758,7 @@ namespace BelbeLio
         /// </summary>
         private void MainWindow_FlipMinutesFinished(object sender, EventArgs e)
         {
-            #region M
+            #region 翻小时
             DateTime now = DateTime.Now;
             if (now.Hour != lastHour)
             {
